@@ -1,0 +1,40 @@
+#!/usr/bin/env bash
+# Builds both programs and runs the jobs of ../shared/JOBS.md against the built .exe files under
+# mono, as a user runs them. Ends on "N passed, N failed"; exits 1 when a check fails.
+set -u
+root=$(cd "$(dirname "$0")/.." && pwd)
+for p in 001_filedialog/filedialog 002_strtofile/strtofile; do
+  dotnet build "$root/$p.csproj" -nologo -v q >/dev/null || { echo "build of $p failed"; exit 1; }
+done
+fd() { mono "$root/001_filedialog/bin/Debug/net48/filedialog.exe" "$@"; }
+st() { mono "$root/002_strtofile/bin/Debug/net48/strtofile.exe" "$@"; }
+tmp=$(mktemp -d); trap 'rm -rf "$tmp"' EXIT; cd "$tmp"
+pass=0; fail=0
+# same NAME GOT WANT
+same() {
+  if [ "$2" = "$3" ]; then pass=$((pass + 1))
+  else fail=$((fail + 1)); printf 'FAIL %s\n  want: %q\n  got:  %q\n' "$1" "$3" "$2"; fi
+}
+# A written file's content after the byte-order mark that Mono's Encoding.Default puts first.
+body() { sed '1s/^\xef\xbb\xbf//' "$1"; }
+
+# Job 4: only the first line of standard input replaces what OUT held.
+echo "an older and much longer line" > line.txt
+printf 'first\nsecond\n' | st line.txt > st.log; rc=$?
+same "strtofile writes the first line" "$rc $(body line.txt)" "0 first"
+st > st.log; rc=$?
+same "strtofile without a path" "$rc $(cat st.log)" "1 错误：未提供文件路径。"
+echo x | st missing/line.txt > st.log; rc=$?
+same "strtofile into a missing folder" "$rc $(grep -c '^IO错误: ' st.log)" "1 1"
+
+# Job 3: bad arguments print an error, exit 1 and end on [Info]Exit.
+fd -t disk -q s -o out.txt > fd.log; rc=$?
+same "wrong -t gives the usage" "$rc $(head -1 fd.log) $(grep -c Usage fd.log) $(tail -1 fd.log)" \
+  "1 [Error]Invalid_argument 1 [Info]Exit"
+fd -t file -q s -s . -o missing/out.txt > fd.log; rc=$?
+same "-o in a missing folder" "$rc $(tail -2 fd.log | tr '\n' ' ')" "1 [Error]Output_file_path_error [Info]Exit "
+fd -t file -q s -s . > fd.log; rc=$?
+same "no -o" "$rc $(tail -2 fd.log | tr '\n' ' ')" "1 [Error]Output_file_path_error [Info]Exit "
+
+echo "$pass passed, $fail failed"
+[ "$fail" -eq 0 ]
