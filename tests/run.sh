@@ -36,5 +36,30 @@ same "-o in a missing folder" "$rc $(tail -2 fd.log | tr '\n' ' ')" "1 [Error]Ou
 fd -t file -q s -s . > fd.log; rc=$?
 same "no -o" "$rc $(tail -2 fd.log | tr '\n' ' ')" "1 [Error]Output_file_path_error [Info]Exit "
 
+# Jobs 1 and 2 answer the dialogs on a display of the test's own, with xdotool as the user.
+Xvfb -displayfd 1 -nolisten tcp > display 2>/dev/null & xvfb=$!
+trap 'kill $xvfb; rm -rf "$tmp"' EXIT
+for _ in $(seq 100); do [ -s display ] || sleep 0.1; done
+export DISPLAY=:$(cat display)
+mkdir -p pick; touch pick/a.txt "pick/b c.txt" pick/d.jpg
+# answer TITLE TEXT KEY ARGS...: starts filedialog titled TITLE, waits for its window, types TEXT
+# and presses KEY, then waits for the program; its output is in fd.log, its code in rc.
+answer() {
+  local title=$1 text=$2 key=$3; shift 3
+  timeout 60 mono "$root/001_filedialog/bin/Debug/net48/filedialog.exe" "$@" -i "$title" > fd.log 2>/dev/null &
+  local pid=$!
+  timeout 30 xdotool search --sync --name "$title" > /dev/null; sleep 1
+  [ -z "$text" ] || xdotool type "$text"; xdotool key "$key"
+  wait $pid; rc=$?
+}
+answer PickFiles '"a.txt" "b c.txt"' Return -t file -q m -f "[txt]" -s pick -o files.txt
+same "pick two files" "$rc $(body files.txt) $(grep -c Special_character_found fd.log) $(tail -2 fd.log | tr '\n' ' ')" \
+  "0 $tmp/pick/a.txt/$tmp/pick/b c.txt"$'\r'" 1 [Number]2 [Info]Exit "
+answer PickFolder '' Return -t folder -q s -s pick -o folder.txt
+same "pick a folder" "$rc $(body folder.txt) $(tail -2 fd.log | tr '\n' ' ')" "0 $tmp/pick"$'\r'" [Number]1 [Info]Exit "
+answer CancelFolder '' Escape -t folder -q s -s pick -o cancelled.txt
+same "cancel the folder dialog" "$rc $([ -e cancelled.txt ] || echo no-file) $(tail -2 fd.log | tr '\n' ' ')" \
+  "1 no-file [Error]Nothing_is_selected [Info]Exit "
+
 echo "$pass passed, $fail failed"
 [ "$fail" -eq 0 ]
