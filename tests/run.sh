@@ -6,7 +6,8 @@ root=$(cd "$(dirname "$0")/.." && pwd)
 for p in 001_filedialog/filedialog 002_strtofile/strtofile; do
   dotnet build "$root/$p.csproj" -nologo -v q >/dev/null || { echo "build of $p failed"; exit 1; }
 done
-fd() { mono "$root/001_filedialog/bin/Debug/net48/filedialog.exe" "$@"; }
+fdexe=$root/001_filedialog/bin/Debug/net48/filedialog.exe
+fd() { mono "$fdexe" "$@"; }
 st() { mono "$root/002_strtofile/bin/Debug/net48/strtofile.exe" "$@"; }
 tmp=$(mktemp -d); trap 'rm -rf "$tmp"' EXIT; cd "$tmp"
 pass=0; fail=0
@@ -46,7 +47,7 @@ mkdir -p pick; touch pick/a.txt "pick/b c.txt" pick/d.jpg
 # and presses KEY, then waits for the program; its output is in fd.log, its code in rc.
 answer() {
   local title=$1 text=$2 key=$3; shift 3
-  timeout 60 mono "$root/001_filedialog/bin/Debug/net48/filedialog.exe" "$@" -i "$title" > fd.log 2>/dev/null &
+  timeout 60 mono "$fdexe" "$@" -i "$title" > fd.log 2>/dev/null &
   local pid=$!
   timeout 30 xdotool search --sync --name "$title" > /dev/null; sleep 1
   [ -z "$text" ] || xdotool type "$text"; xdotool key "$key"

@@ -1,7 +1,7 @@
 // Stand-in for the Windows API Code Pack's folder dialog (Microsoft.WindowsAPICodePack.Dialogs),
 // which no registry serves here and which needs the Windows shell's COM dialogs that Mono has not.
 // Only the members filedialog calls: it shows Windows Forms' FolderBrowserDialog and hands back
-// the one folder the user chose. Multiselect and RestoreDirectory are kept but change nothing.
+// the one folder the user chose. IsFolderPicker, Multiselect and RestoreDirectory change nothing.
 using System.Collections.Generic;
 using System.Windows.Forms;
 
