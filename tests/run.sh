@@ -27,6 +27,8 @@ st > st.log; rc=$?
 same "strtofile without a path" "$rc $(cat st.log)" "1 错误：未提供文件路径。"
 echo x | st missing/line.txt > st.log; rc=$?
 same "strtofile into a missing folder" "$rc $(grep -c '^IO错误: ' st.log)" "1 1"
+echo x | st "" > st.log 2>&1; rc=$?
+same "strtofile with an empty path" "$rc $(grep -c '^未知错误: ' st.log)" "1 1"
 
 # Job 3: bad arguments print an error, exit 1 and end on [Info]Exit.
 fd -t disk -q s -o out.txt > fd.log; rc=$?

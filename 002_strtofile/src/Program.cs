@@ -14,11 +14,11 @@ namespace strtofile
                 return 1;
             }
 
-            // A relative path is resolved against the current working directory.
-            string filePath = Path.GetFullPath(args[0]);
-
             try
             {
+                // A relative path is resolved against the current working directory.
+                string filePath = Path.GetFullPath(args[0]);
+
                 // 手动设置标准输入流以使用系统默认编码
                 Console.SetIn(new StreamReader(Console.OpenStandardInput(), Encoding.Default, false, 15360));
 
