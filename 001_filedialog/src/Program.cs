@@ -15,7 +15,7 @@ namespace filedialog
         {
             string target = "";
             string quantity = "";
-            bool allowMulselcs = false;
+            bool allowMultiselect = false;
             string quantity_info = "";
             string startfolder = "";
             string filter = "";
@@ -30,7 +30,7 @@ namespace filedialog
             // help() never returns, because it exits with code 1.
             if (target != "file" && target != "folder") { help(); }
             // Any -q value other than "m", including none, means single selection.
-            if (quantity == "m") { allowMulselcs = true;quantity_info = " (可多选) "; }
+            if (quantity == "m") { allowMultiselect = true;quantity_info = " (可多选) "; }
             // Relative paths are made absolute before any dialog runs, so they resolve against the
             // starting directory.
             if (isFilepath(startfolder))
@@ -74,7 +74,7 @@ namespace filedialog
                 {
                     openFileDlg.Title = title;
                 }
-                openFileDlg.Multiselect = allowMulselcs;
+                openFileDlg.Multiselect = allowMultiselect;
                 openFileDlg.InitialDirectory = startfolder;
                 openFileDlg.RestoreDirectory = true;
                 if (filter != "") { filter = "请选择: " + filter + "|" + filter + "|"; }
@@ -128,22 +128,22 @@ namespace filedialog
                     dialog.Title = title;
                 }
                 dialog.IsFolderPicker = true;
-                dialog.Multiselect = allowMulselcs;
+                dialog.Multiselect = allowMultiselect;
                 dialog.InitialDirectory = startfolder;
                 dialog.RestoreDirectory = true;
                 Console.WriteLine("[Info]Waiting_for_user_selection");
                 if (dialog.ShowDialog() == CommonFileDialogResult.Ok)
                 {
-                    string fileName = "";
+                    string Multifolders = "";
                     int index = 0;
-                    foreach (string pp in dialog.FileNames)
+                    foreach (string folderPath in dialog.FileNames)
                     {
-                        fileName = fileName + pp + "/";
+                        Multifolders = Multifolders + folderPath + "/";
                         index = index + 1;
                     }
-                    if (fileName.Substring(fileName.Length - 1, 1) == "/") { fileName = fileName.Substring(0,fileName.Length-1); }
-                    File.WriteAllText(outputtxt, fileName + "\r\n", Encoding.Default);
-                    if (!isValidPath(fileName))
+                    if (Multifolders.Substring(Multifolders.Length - 1, 1) == "/") { Multifolders = Multifolders.Substring(0,Multifolders.Length-1); }
+                    File.WriteAllText(outputtxt, Multifolders + "\r\n", Encoding.Default);
+                    if (!isValidPath(Multifolders))
                     {
                         Console.WriteLine("[Warn]Special_character_found");
                     }
