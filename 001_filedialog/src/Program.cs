@@ -184,7 +184,7 @@ namespace filedialog
             if (path == "") { return false; }
             try
             {
-                string _ = Path.GetFullPath(path);
+                Path.GetFullPath(path);
             }
             catch (ArgumentException)
             {
