@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
-# Builds both programs and runs the jobs of ../shared/JOBS.md against the built .exe files under
-# mono, as a user runs them. Ends on "N passed, N failed"; exits 1 when a check fails.
+# Builds both programs and runs the built .exe files under mono, as a user runs them, checking
+# what each prints and writes. Ends on "N passed, N failed"; exits 1 when a check fails.
 set -u
 root=$(cd "$(dirname "$0")/.." && pwd)
 for p in 001_filedialog/filedialog 002_strtofile/strtofile; do
@@ -19,7 +19,7 @@ same() {
 # A written file's content after the byte-order mark that Mono's Encoding.Default puts first.
 body() { sed '1s/^\xef\xbb\xbf//' "$1"; }
 
-# Job 4: only the first line of standard input replaces what OUT held.
+# strtofile: only the first line of standard input replaces what OUT held.
 echo "an older and much longer line" > line.txt
 printf 'first\nsecond\n' | st line.txt > st.log; rc=$?
 same "strtofile writes the first line" "$rc $(body line.txt)" "0 first"
@@ -30,7 +30,7 @@ same "strtofile into a missing folder" "$rc $(grep -c '^IO错误: ' st.log)" "1 
 echo x | st "" > st.log 2>&1; rc=$?
 same "strtofile with an empty path" "$rc $(grep -c '^未知错误: ' st.log)" "1 1"
 
-# Job 3: bad arguments print an error, exit 1 and end on [Info]Exit.
+# filedialog: bad arguments print an error, exit 1 and end on [Info]Exit.
 fd -t disk -q s -o out.txt > fd.log; rc=$?
 same "wrong -t gives the usage" "$rc $(head -1 fd.log) $(grep -c Usage fd.log) $(tail -1 fd.log)" \
   "1 [Error]Invalid_argument 1 [Info]Exit"
@@ -39,7 +39,7 @@ same "-o in a missing folder" "$rc $(tail -2 fd.log | tr '\n' ' ')" "1 [Error]Ou
 fd -t file -q s -s . > fd.log; rc=$?
 same "no -o" "$rc $(tail -2 fd.log | tr '\n' ' ')" "1 [Error]Output_file_path_error [Info]Exit "
 
-# Jobs 1 and 2 answer the dialogs on a display of the test's own, with xdotool as the user.
+# Picking files and folders: xdotool answers the dialogs as the user, on a display of its own.
 Xvfb -displayfd 1 -nolisten tcp > display 2>/dev/null & xvfb=$!
 trap 'kill $xvfb; rm -rf "$tmp"' EXIT
 for _ in $(seq 100); do [ -s display ] || sleep 0.1; done
